@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using PtxUtils;
+
+namespace PtxUtils.UndoRedo
+{
+	/// <summary>
+	/// Groups several changes under one description so the stack treats them as a single entry.
+	/// </summary>
+	public sealed class MultiItemChange : UndoRedoChange
+	{
+		public MultiItemChange(UndoRedoChange[] itemChanges, string description)
+		{
+			this.itemChanges = itemChanges;
+			Description = description;
+		}
+
+		public void Undo()
+		{
+			// Both Undo and Redo walk the changes in array order.
+			foreach (var c in itemChanges)
+				c.Undo();
+		}
+
+		public void Redo()
+		{
+			foreach (var c in itemChanges)
+				c.Redo();
+		}
+
+		public string Description { get; }
+
+		public IEnumerable<UndoRedoChange> AllChanges
+		{
+			// Returns the stored array itself, not a copy.
+			get { return itemChanges; }
+		}
+
+		readonly UndoRedoChange[] itemChanges;
+	}
+}

@@ -1,0 +1,54 @@
+using System.Xml;
+using System.Diagnostics.CodeAnalysis;
+using System.Threading;
+using Ionic.Zip;
+
+namespace PtxUtils.Zip
+{
+	/// <summary>
+	/// Holds the ZipFile's monitor from construction until Dispose, which must run on the
+	/// constructing thread.
+	/// </summary>
+	public class LockingXmlReader : XmlTextReader
+	{
+		private LockedZipFile _zipFile;
+
+		public LockingXmlReader(ZipFile zipFile, ZipEntry entry) : this(new LockedZipFile(zipFile), entry)
+		{
+
+		}
+
+		protected LockingXmlReader(LockedZipFile lockedZipFile, ZipEntry entry)
+			: base(entry.OpenReader())
+		{
+			_zipFile = lockedZipFile;
+		}
+
+		bool _closed;
+
+		[SuppressMessage("Gendarme.Rules.Design", "DisposableFieldsShouldBeDisposedRule",
+			Justification = "_zipFile is not owned by this class")]
+		protected override void Dispose(bool dispose)
+		{
+			// _closed keeps a second Dispose from calling Monitor.Exit again.
+			if (dispose && !_closed)
+			{
+				Monitor.Exit(_zipFile.SynchronizationObject());
+				_closed = true;
+			}
+
+			base.Dispose(dispose);
+		}
+
+		~LockingXmlReader()
+		{
+			// Only reports here: a finalizer thread cannot release a monitor owned by another
+			// thread.
+			if (!_closed)
+			{
+				System.Diagnostics.Trace.TraceError("LockingXmlReader hasn't been closed: {0}",
+					_zipFile != null ? _zipFile.ToString() : "Unknown File");
+			}
+		}
+	}
+}
