@@ -62,7 +62,7 @@ namespace PtxUtils
 			// Build the version for the second source
 			using (var xw = XmlWriter.Create(bHtml))
 			{
-				xw.WriteStartElement("diff");
+				xw.WriteStartElement("div");
 				var index = 0;
 				foreach (var item in diffItems)
 				{

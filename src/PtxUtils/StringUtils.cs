@@ -3066,7 +3066,7 @@ namespace PtxUtils
 				if (!Char.IsWhiteSpace(text[i]) && wordStart < 0)
 					wordStart = i;
 			}
-			if (wordStart > 0)
+			if (wordStart >= 0)
 			{
 				sb.Append(' ');
 				sb.Append(text.Substring(wordStart));

@@ -36,11 +36,16 @@ namespace PtxUtils.Text
 				ZipEntry entry = zip.First();
 				_UnicodeCategoryData = new byte[entry.UncompressedSize];
 				using (var reader = entry.OpenReader())
-					reader.Read(_UnicodeCategoryData, 0, _UnicodeCategoryData.Length);
+				{
+					// One Read may return fewer bytes than asked, so read until the entry is whole.
+					int read = 0, count;
+					while (read < _UnicodeCategoryData.Length && (count = reader.Read(_UnicodeCategoryData, read, _UnicodeCategoryData.Length - read)) > 0)
+						read += count;
+				}
 			}
 		}
 
-		public static UnicodeCategory GetNonFrameworkDependentUnicodeCategory(char c)
+		public static UnicodeCategory GetNonFrameworkDependentUnicodeCategory(this char c)
 		{
 			return GetNonFrameworkDependentUnicodeCategory((int)c);
 		}
@@ -53,7 +58,7 @@ namespace PtxUtils.Text
 			// Code points outside the table fall back. Those above 0xFFFF report OtherNotAssigned,
 			// because casting them to char would truncate; for example, 0x1F600 would become
 			// 0xF600.
-			if (_failedToLocateUnicodeCatZipFile || c > _UnicodeCategoryData.Length) // don't know about codepoints > 0xFFFF
+			if (_failedToLocateUnicodeCatZipFile || c >= _UnicodeCategoryData.Length) // don't know about codepoints > 0xFFFF
 			{
 				return c > 0xFFFF ? UnicodeCategory.OtherNotAssigned : CharUnicodeInfo.GetUnicodeCategory((char)c);
 			}

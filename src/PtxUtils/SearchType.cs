@@ -1,0 +1,13 @@
+namespace PtxUtils
+{
+	/// <summary>
+	/// How a <see cref="StringSearcher{T}"/> matches the search text against its items' texts
+	/// </summary>
+	public enum SearchType
+	{
+		/// <summary>The whole text matches the search text</summary>
+		Contains,
+		/// <summary>The text begins with the search text</summary>
+		StartsWith
+	}
+}
