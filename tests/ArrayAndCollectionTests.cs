@@ -6,6 +6,9 @@ using PtxUtils;
 using PtxUtils.CSS;
 using Xunit;
 
+// WeakSet's own Contains and Count are under test, so xUnit's collection asserts would miss the point.
+#pragma warning disable xUnit2013, xUnit2017
+
 namespace Tests
 {
 	public class ArrayAndCollectionTests

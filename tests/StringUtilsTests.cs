@@ -16,7 +16,8 @@ namespace Tests
 			Assert.Equal("short text", StringUtils.BreakIntoLines("short text"));
 			Assert.Equal("aaaa bbbb\ncccc dddd", StringUtils.BreakIntoLines("aaaa bbbb cccc dddd", 10));
 			var word = new string('x', 100);
-			Assert.Equal(word, StringUtils.BreakIntoLines(word).TrimStart());
+			Assert.Equal(word, StringUtils.BreakIntoLines(word));
+			Assert.Equal("aaaa\nbbbb", StringUtils.BreakIntoLines("aaaa\nbbbb", 5).TrimStart());
 		}
 
 		[Fact]
@@ -115,6 +116,7 @@ namespace Tests
 			const string escaped = "&lt;b&gt; &quot;x&quot; &amp; &#39;&apos; &nbsp;";
 			Assert.Equal("<b> \"x\" & &#39;&apos; &nbsp;", StringUtils.UnescapeHtml(escaped));
 			Assert.Equal("<b> \"x\" & '' \u00A0", StringUtils.UnescapeHtml(escaped, true, true));
+			Assert.Equal("&lt;", StringUtils.UnescapeHtml(StringUtils.EscapeHtml("&lt;")));
 
 			// Longer than one piece (about 32,767 characters), with two- and three-byte UTF-8 characters.
 			var text = string.Concat(Enumerable.Repeat("aé中 ", 10000));

@@ -79,7 +79,8 @@ namespace Tests
 			deserializer.AddParallelDeserializingRule<Entry>("entry", (b, values) => b.Entries = values.Cast<Entry>().ToList());
 			deserializer.AddDeserializingRule<Header>("header", (b, value) => b.Header = (Header)value);
 			deserializer.AddSimpleRule<int>("count", (b, value) => b.Count = (int)value);
-			var book = deserializer.FromXmlString(string.Join("\n", "<book>", "<header><Title>T</Title></header>",
+			// No white space between the elements: each rule must leave the reader on the next one.
+			var book = deserializer.FromXmlString(string.Concat("<book>", "<header><Title>T</Title></header>",
 				"<entry><Name>one</Name></entry>", "<count>3</count>", "<entry><Name>two</Name></entry>",
 				"<entry><Name>three</Name></entry>", "</book>"));
 			Assert.Equal(new[] { "one", "two", "three" }, book.Entries.Select(e => e.Name));

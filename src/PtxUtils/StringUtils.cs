@@ -796,7 +796,6 @@ namespace PtxUtils
 		{
 			if (html == null)
 				return null;
-			html = html.Replace("&amp;", "&");
 			html = html.Replace("&lt;", "<");
 			html = html.Replace("&gt;", ">");
 			html = html.Replace("&quot;", "\"");
@@ -811,6 +810,8 @@ namespace PtxUtils
 			//Unescape the nonBreakingSpace, not done by default for backwards compat.
 			if (unescapeNonBreakingSpaces)
 				html = html.Replace("&nbsp;", "\u00A0");
+			// Last, so that an escaped entity such as "&amp;lt;" gives "&lt;", not "<".
+			html = html.Replace("&amp;", "&");
 			return html;
 		}
 
@@ -3068,7 +3069,8 @@ namespace PtxUtils
 			}
 			if (wordStart >= 0)
 			{
-				sb.Append(' ');
+				if (nCurLineLength != 0)
+					sb.Append(' ');
 				sb.Append(text.Substring(wordStart));
 			}
 			return sb.ToString();

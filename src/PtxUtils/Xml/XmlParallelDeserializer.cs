@@ -105,8 +105,12 @@ namespace PtxUtils.Xml
 			// The following Read moves past the root, so only descendants are matched against
 			// rules, at any depth.
 			xmlReader.MoveToContent();
-			while (xmlReader.Read())
+			// ReadOuterXml and ReadElementContentAs leave the reader on the next node already, so
+			// the loop reads on only after a node that was not consumed.
+			bool atNextNode = false;
+			while (atNextNode || xmlReader.Read())
 			{
+				atNextNode = false;
 				if (!xmlReader.IsStartElement())
 					continue;
 				ParallelFieldDeserializer um;
@@ -120,6 +124,7 @@ namespace PtxUtils.Xml
 						elements = toProcess[name] = new List<string>();
 					}
 					elements.Add(xmlReader.ReadOuterXml());
+					atNextNode = true;
 				}
 				else
 				{
@@ -130,6 +135,7 @@ namespace PtxUtils.Xml
 							ret,
 							fd.Deserialize(xmlReader.ReadOuterXml())
 						);
+						atNextNode = true;
 					}
 					else
 					{
@@ -138,6 +144,7 @@ namespace PtxUtils.Xml
 						{
 							// Converts the element's text content to the rule's type.
 							r.assign(ret, xmlReader.ReadElementContentAs(r.type, null));
+							atNextNode = true;
 						}
 					}
 				}
