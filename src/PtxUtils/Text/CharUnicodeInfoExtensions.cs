@@ -35,13 +35,9 @@ namespace PtxUtils.Text
 				// directly to UnicodeCategory.
 				ZipEntry entry = zip.First();
 				_UnicodeCategoryData = new byte[entry.UncompressedSize];
-				using (var reader = entry.OpenReader())
-				{
-					// One Read may return fewer bytes than asked, so read until the entry is whole.
-					int read = 0, count;
-					while (read < _UnicodeCategoryData.Length && (count = reader.Read(_UnicodeCategoryData, read, _UnicodeCategoryData.Length - read)) > 0)
-						read += count;
-				}
+				// Extract writes the whole entry (a single Read may return fewer bytes than asked).
+				using (var stream = new MemoryStream(_UnicodeCategoryData))
+					entry.Extract(stream);
 			}
 		}
 
