@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
@@ -28,6 +29,7 @@ namespace Tests
 			{
 				Assert.Equal(new[] { file }, FontFileFinder.Default.GetFilesForFont(" DejaVu Sans "));
 				Assert.Empty(FontFileFinder.Default.GetFilesForFont("No Such Font"));
+				Assert.Equal(new[] { "" }, FontFileFinder.Default.GetStylesForFont(new List<string>(), "dejavu sans"));
 				Assert.Contains("DejaVu Sans", FontFileReader.ReadTTF(file).FamilyNames);
 			}
 			finally
@@ -56,8 +58,11 @@ namespace Tests
 			Sldr.Initialize();
 			font = DefaultLanguageFont.GetDefaultFont("hi");
 			Assert.Equal(("Annapurna SIL", 14), (font.FontName, font.FontSize));
-			// no rule for my-Mymr: the script's font
-			Assert.Equal("Padauk", DefaultLanguageFont.GetDefaultFont("my-MM").FontName);
+			// rules keyed by language and implicit script, reached with or without a region
+			Assert.Equal("Galatia SIL", DefaultLanguageFont.GetDefaultFont("el").FontName);
+			Assert.Equal("Galatia SIL", DefaultLanguageFont.GetDefaultFont("el-GR").FontName);
+			Assert.Equal(("Padauk", 14), (DefaultLanguageFont.GetDefaultFont("my-MM").FontName,
+				DefaultLanguageFont.GetDefaultFont("my-MM").FontSize));
 			Assert.Null(DefaultLanguageFont.GetDefaultFont("xyz"));
 		}
 
@@ -82,6 +87,7 @@ namespace Tests
 		public void FontFeatureUtils_Convert_QuotesFeatures()
 		{
 			Assert.Equal("\"liga\" 0,\"smcp\"", FontFeatureUtils.Convert("liga=0,smcp"));
+			Assert.Equal("\"liga\" 0,\"smcp\" 1", FontFeatureUtils.Convert("liga=0, smcp=1"));
 		}
 	}
 }

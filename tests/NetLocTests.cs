@@ -94,8 +94,9 @@ namespace Tests
 			var doc = XLiffFileUtils.ReadXLiffFile(path);
 			Assert.Null(doc.File.TargetLang);
 			Assert.All(doc.File.Body.TransUnits, u => Assert.Null(u.Target));
-			Assert.Equal("Menu.Open=Open file|Menu.Quit=Quit|Menu.Save=Save",
-				Entries(XLiffFileUtils.ReadLocLanguageData(path)));
+			var read = XLiffFileUtils.ReadLocLanguageData(path);
+			Assert.Equal("en", read.Id);
+			Assert.Equal("Menu.Open=Open file|Menu.Quit=Quit|Menu.Save=Save", Entries(read));
 		}
 
 		[Fact]

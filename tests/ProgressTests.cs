@@ -64,11 +64,12 @@ namespace Tests
 			{
 				using (var outer = mgr.StartTask(0, 2, "outer"))
 				{
+					Assert.Equal("outer", display.Texts.Last());
 					outer.Value = 1;
 					Assert.Equal(0.5, display.Values.Last());
 					using (var inner = mgr.StartTask(0, 4, "inner"))
 					{
-						Assert.Equal("inner", inner.Text);
+						Assert.Equal("inner", display.Texts.Last());
 						inner.Value = 2;
 						Assert.Equal(0.75, display.Values.Last());
 						Assert.Equal(0.75, mgr.AbsValue);

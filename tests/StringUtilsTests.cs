@@ -10,14 +10,46 @@ namespace Tests
 {
 	public class StringUtilsTests
 	{
-		[Fact]
-		public void BreakIntoLines_WrapsAndKeepsAllWords()
+		[Theory]
+		[InlineData("short text", 80, "short text")]
+		[InlineData("aaaa bbbb cccc dddd", 10, "aaaa bbbb\ncccc dddd")]
+		[InlineData("one two three four five six seven", 10, "one two\nthree four\nfive six\nseven")]
+		[InlineData("one two three\nfour", 10, "one two\nthree\nfour")]
+		[InlineData("Supercalifragilistic is long", 10, "Supercalifragilistic\nis long")]
+		[InlineData("aaaa\nbbbb", 5, "aaaa\nbbbb")]
+		public void BreakIntoLines_WrapsEveryWord(string text, int maxLineLength, string expected)
 		{
-			Assert.Equal("short text", StringUtils.BreakIntoLines("short text"));
-			Assert.Equal("aaaa bbbb\ncccc dddd", StringUtils.BreakIntoLines("aaaa bbbb cccc dddd", 10));
-			var word = new string('x', 100);
-			Assert.Equal(word, StringUtils.BreakIntoLines(word));
-			Assert.Equal("aaaa\nbbbb", StringUtils.BreakIntoLines("aaaa\nbbbb", 5).TrimStart());
+			Assert.Equal(expected, StringUtils.BreakIntoLines(text, maxLineLength));
+		}
+
+		[Fact]
+		public void Substring_And_GetElementText_FindTheFirstElement()
+		{
+			Assert.Equal("<b></b>", "<a><b></b></a>".Substring("<b>", "</b>"));
+			Assert.Equal("<b></b>", "<b></b><b>x</b>".Substring("<b>", "</b>"));
+			Assert.Equal("<x />", "<r><x /></r>".GetElementText("x"));
+		}
+
+		[Theory]
+		[InlineData("12abc", true, true, 12)]
+		[InlineData("abc", true, false, 0)]
+		[InlineData("", false, false, 0)]
+		public void TryParseVernacularNumber_IsFalseWithoutDigits(string text, bool stopOnNonDigit, bool parsed, int expected)
+		{
+			int value;
+			Assert.Equal(parsed, StringUtils.TryParseVernacularNumber(text, stopOnNonDigit, out value));
+			Assert.Equal(expected, value);
+		}
+
+		[Theory]
+		[InlineData("app://goto/MAT 1:1", true, "MAT 1:1")]
+		[InlineData("app://goto", true, "")]
+		[InlineData("app://other", false, "")]
+		public void ParseUrl_GivesTextAfterId(string url, bool found, string expected)
+		{
+			string arguments;
+			Assert.Equal(found, StringUtils.ParseUrl(url, "goto", out arguments));
+			Assert.Equal(expected, arguments);
 		}
 
 		[Fact]
@@ -123,6 +155,9 @@ namespace Tests
 			var escapedLong = StringUtils.EscapeLongDataString(text);
 			Assert.Equal(string.Concat(Enumerable.Repeat("a%C3%A9%E4%B8%AD%20", 10000)), escapedLong);
 			Assert.Equal(text, StringUtils.UnescapeLongDataString(escapedLong));
+			// A piece of the first 32,766 characters would end inside the surrogate pair.
+			var a = new string('a', 32765);
+			Assert.Equal(a + "%F0%9F%98%80b", StringUtils.EscapeLongDataString(a + "\U0001F600b"));
 		}
 
 		[Fact]
@@ -183,6 +218,9 @@ namespace Tests
 			Assert.Equal("B#", StringUtils.ConvertHebrew2Beta("\u05D1\u05E9"));
 			Assert.Equal("B#", StringUtils.ConvertHebrew2Beta("\u05D1\u05E9\u05BC"));
 			Assert.Equal("B ", StringUtils.ConvertHebrew2Beta("\u05D1x"));
+			// a shin with no shin or sin dot, also after its dagesh
+			Assert.Equal("#LWM", StringUtils.ConvertHebrew2Beta("\u05E9\u05DC\u05D5\u05DD"));
+			Assert.Equal("#L", StringUtils.ConvertHebrew2Beta("\u05E9\u05BC\u05DC"));
 
 			Assert.Equal("WLMA!", StringUtils.ConvertSyriac2Beta("\u072B\u0720\u0721\u0710!"));
 
@@ -245,6 +283,8 @@ namespace Tests
 				Assert.True(StringUtils.IsNonPrintingCharacter(cc), ((int)cc).ToString("X4"));
 			foreach (var cc in new[] { 'A', '\xA9', '-' })
 				Assert.False(StringUtils.IsNonPrintingCharacter(cc), ((int)cc).ToString("X4"));
+			// not U+2004, a space
+			Assert.False(StringUtils.IsNonPrintingCharacter(0x12004));
 		}
 	}
 }

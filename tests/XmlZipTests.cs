@@ -86,6 +86,10 @@ namespace Tests
 			Assert.Equal(new[] { "one", "two", "three" }, book.Entries.Select(e => e.Name));
 			Assert.Equal("T", book.Header.Title);
 			Assert.Equal(3, book.Count);
+			// an element that does not occur is skipped
+			book = deserializer.FromXmlString("<book><count>1</count></book>");
+			Assert.Null(book.Entries);
+			Assert.Equal(1, book.Count);
 		}
 
 		private string MakeZip(params string[] names)

@@ -96,10 +96,11 @@ namespace NetLoc
 		{
 			if (doc == null)
 				return null;
-			// Name is null when the document has no "Name: " header note.
+			// Name is null when the document has no "Name: " header note. An English file has no
+			// target language, so it reads back as its source language.
 			var locLang = new LocLanguage
 			{
-				Id = doc.File.TargetLang,
+				Id = doc.File.TargetLang ?? doc.File.SourceLang,
 				Name = GetLanguageName(doc),
 			};
 			var entries = new List<LocLanguageEntry>(doc.File.Body.TranslationsById.Count);

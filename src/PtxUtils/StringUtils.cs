@@ -157,7 +157,7 @@ namespace PtxUtils
 			if (nIdxStart > -1)
 			{
 				// Get the end index
-				int nIdxEnd = sResult.IndexOf(endTag, nIdxStart + startTag.Length + 1, StringComparison.OrdinalIgnoreCase);
+				int nIdxEnd = sResult.IndexOf(endTag, nIdxStart + startTag.Length, StringComparison.OrdinalIgnoreCase);
 				// If there's text left and if the element is not a self-closing
 				// element, get the end of the closing tag
 				if (nIdxEnd > -1)
@@ -168,7 +168,7 @@ namespace PtxUtils
 				{
 					// If there's text left and if the element is a self-closing element,
 					// get it
-					nIdxEnd = sResult.IndexOf("/>", nIdxStart + startTag.Length + 1,
+					nIdxEnd = sResult.IndexOf("/>", nIdxStart + startTag.Length,
 						StringComparison.OrdinalIgnoreCase);
 					sResult = nIdxEnd > -1 ? sResult.Substring(nIdxStart, nIdxEnd + 2 - nIdxStart) : "";
 				}
@@ -189,8 +189,8 @@ namespace PtxUtils
 			if (nIdxStart > -1)
 			{
 				// Look for self-closing element
-				int nIdxEnd = str.IndexOf("/>", nIdxStart + startTag.Length + 1, StringComparison.Ordinal);
-				int nIdxClose = str.IndexOf(">", nIdxStart + startTag.Length + 1, StringComparison.Ordinal);
+				int nIdxEnd = str.IndexOf("/>", nIdxStart + startTag.Length, StringComparison.Ordinal);
+				int nIdxClose = str.IndexOf(">", nIdxStart + startTag.Length, StringComparison.Ordinal);
 				if (nIdxEnd > -1 && nIdxEnd < nIdxClose)
 				{
 					xmlResult = str.Substring(nIdxStart, nIdxEnd + 2 - nIdxStart);
@@ -198,7 +198,7 @@ namespace PtxUtils
 				else
 				{
 					// Get the end index
-					nIdxEnd = str.IndexOf(endTag, nIdxStart + startTag.Length + 1, StringComparison.OrdinalIgnoreCase);
+					nIdxEnd = str.IndexOf(endTag, nIdxStart + startTag.Length, StringComparison.OrdinalIgnoreCase);
 					// If there is text left and if the element is not self-closing
 					// get the end of the closing tag
 					if (nIdxEnd > -1)
@@ -1032,7 +1032,7 @@ namespace PtxUtils
 		/// </summary>
 		public static bool IsNonPrintingCharacter(int cc)
 		{
-			if (explicitNonPrinting.Contains((char)cc))
+			if (cc <= 0xFFFF && explicitNonPrinting.Contains((char)cc))
 				return true;
 
 			var unicodeType = CharUnicodeInfoExtensions.GetNonFrameworkDependentUnicodeCategory(cc);
@@ -1477,9 +1477,12 @@ namespace PtxUtils
 
 			string escapedLongData = "";
 			int nPiecedIndex;
-			for (nPiecedIndex = 0; nPiecedIndex < stringToEscape.Length - pieceSize; nPiecedIndex += pieceSize)
+			int nPieceLength;
+			for (nPiecedIndex = 0; nPiecedIndex < stringToEscape.Length - pieceSize; nPiecedIndex += nPieceLength)
 			{
-				escapedLongData += Uri.EscapeDataString(stringToEscape.Substring(nPiecedIndex, pieceSize));
+				// A piece must not end on the first half of a surrogate pair
+				nPieceLength = char.IsHighSurrogate(stringToEscape[nPiecedIndex + pieceSize - 1]) ? pieceSize - 1 : pieceSize;
+				escapedLongData += Uri.EscapeDataString(stringToEscape.Substring(nPiecedIndex, nPieceLength));
 			}
 
 			// There remains the last piece that is < pieceSize
@@ -1575,7 +1578,8 @@ namespace PtxUtils
 		{
 			value = 0;
 			int num = 0;
-			for (var i = 0; i < stringToParse.Length; i++)
+			int i;
+			for (i = 0; i < stringToParse.Length; i++)
 			{
 				var ch = stringToParse[i];
 				if (stopOnNonDigit && !Char.IsDigit(ch))
@@ -1586,7 +1590,7 @@ namespace PtxUtils
 				num = num * 10 + digit;
 			}
 			value = num;
-			return true;
+			return i > 0;
 		}
 
 		/// <summary>
@@ -2162,7 +2166,14 @@ namespace PtxUtils
 							wsStr = "$";
 							i += 2;
 						}
+						else
+						{
+							wsStr = "#";
+							i++;
+						}
 					}
+					else
+						wsStr = "#"; // shin with no shin or sin dot
 				}
 				else
 				{
@@ -2668,7 +2679,7 @@ namespace PtxUtils
 			}
 
 			//Remove everything up to & including the id string
-			var uri = targetUrl.Substring(targetUrl.IndexOf(idString) + idString.Length + 1);
+			var uri = targetUrl.Substring(Math.Min(targetUrl.Length, targetUrl.IndexOf(idString) + idString.Length + 1));
 
 			//IF there is a string following the id string set it the return argument
 			if (!String.IsNullOrEmpty(uri))
@@ -3033,32 +3044,37 @@ namespace PtxUtils
 			int nCurLineLength = 0;
 			int wordStart = 0;
 			var sb = new StringBuilder(text.Length + (text.Length / maxLineLength));
+			// Adds the word that ends at wordEnd, on a new line when it does not fit on this one
+			void AppendWord(int wordEnd)
+			{
+				if (nCurLineLength + wordEnd - wordStart < maxLineLength)
+				{
+					if (nCurLineLength != 0)
+					{
+						sb.Append(' ');
+						nCurLineLength++;
+					}
+					sb.Append(text.Substring(wordStart, wordEnd - wordStart));
+					nCurLineLength += wordEnd - wordStart;
+				}
+				else
+				{
+					if (nCurLineLength != 0)
+						sb.Append('\n');
+					sb.Append(text.Substring(wordStart, wordEnd - wordStart));
+					nCurLineLength = wordEnd - wordStart;
+				}
+			}
 			for (int i = 0; i < text.Length; i++)
 			{
 				if (text[i] == ' ' && wordStart >= 0)
 				{
-					if (nCurLineLength + i - wordStart < maxLineLength)
-					{
-						if (nCurLineLength != 0)
-						{
-							sb.Append(' ');
-							nCurLineLength++;
-						}
-						sb.Append(text.Substring(wordStart, i - wordStart));
-						nCurLineLength += i - wordStart;
-					}
-					else
-					{
-						sb.Append('\n');
-						sb.Append(text.Substring(wordStart, i - wordStart));
-						nCurLineLength = i - wordStart;
-					}
+					AppendWord(i);
 					wordStart = i + 1;
 				}
 				else if ((text[i] == '\n' || text[i] == '\r') && wordStart >= 0)
 				{
-					sb.Append(' ');
-					sb.Append(text.Substring(wordStart, i - wordStart));
+					AppendWord(i);
 					sb.Append('\n');
 					wordStart = -1;
 					nCurLineLength = 0;
@@ -3068,11 +3084,7 @@ namespace PtxUtils
 					wordStart = i;
 			}
 			if (wordStart >= 0)
-			{
-				if (nCurLineLength != 0)
-					sb.Append(' ');
-				sb.Append(text.Substring(wordStart));
-			}
+				AppendWord(text.Length);
 			return sb.ToString();
 		}
 

@@ -227,7 +227,7 @@ namespace PtxUtils.CSS
             string[] features = oldFontFeatureSyntax.Split(',');
             foreach (string oldFeature in features)
             {
-                string[] pieces = oldFeature.Split('=');
+                string[] pieces = oldFeature.Trim().Split('=');
                 bldr.Append(pieces.Length == 1 ? $"\"{pieces[0]}\"" : $"\"{pieces[0]}\" {pieces[1]}");
                 bldr.Append(",");
             }

@@ -76,7 +76,7 @@ namespace PtxUtils.Fonts
                     if (fi.NameLower.StartsWith(fontNameLower, StringComparison.Ordinal))
                     {
                         var regName = fi.Name.Replace(" (TrueType)", "");
-                        var style = regName.Replace(fontName, "");
+                        var style = Regex.Replace(regName, Regex.Escape(fontName), "", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
                         if (!knownFamilies.Any(x => x.StartsWith(regName, StringComparison.Ordinal)))
                             yield return style;
                     }

@@ -450,6 +450,7 @@ namespace PtxUtils.Progress
 					new Context(min, max, progressText, contexts.Peek());
 				contexts.Push(context);
 				Value = context.Value;
+				Text = context.Text;
 			}
 		}
 

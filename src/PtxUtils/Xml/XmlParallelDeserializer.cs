@@ -158,7 +158,10 @@ namespace PtxUtils.Xml
 				{
 
 					ParallelFieldDeserializer field = _parallelFieldDeserializers[name];
-					List<string> xmlList = toProcess[name];
+					List<string> xmlList;
+					// A rule whose element does not occur is skipped, as the other kinds are.
+					if (!toProcess.TryGetValue(name, out xmlList))
+						return;
 
 					object[] values = new object[xmlList.Count];
 					// The loop index keeps values in document order whatever the completion order.
