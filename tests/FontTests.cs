@@ -61,8 +61,8 @@ namespace Tests
 			// rules keyed by language and implicit script, reached with or without a region
 			Assert.Equal("Galatia SIL", DefaultLanguageFont.GetDefaultFont("el").FontName);
 			Assert.Equal("Galatia SIL", DefaultLanguageFont.GetDefaultFont("el-GR").FontName);
-			Assert.Equal(("Padauk", 14), (DefaultLanguageFont.GetDefaultFont("my-MM").FontName,
-				DefaultLanguageFont.GetDefaultFont("my-MM").FontSize));
+			font = DefaultLanguageFont.GetDefaultFont("my-MM");
+			Assert.Equal(("Padauk", 14), (font.FontName, font.FontSize));
 			Assert.Null(DefaultLanguageFont.GetDefaultFont("xyz"));
 		}
 
