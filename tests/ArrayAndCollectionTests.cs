@@ -141,6 +141,8 @@ namespace Tests
 			Assert.Equal("fine", cache.Get("x", k => "fine"));
 			Assert.Equal("outer inner", cache.Get("y", k => "outer " + cache.Get("z", k2 => "inner")));
 			Assert.Equal("inner", cache.Get("z", null));
+			// The default key is an ordinary key.
+			Assert.Equal("zero", new WeakMRUCache<int, string>(5).Get(0, k => "zero"));
 		}
 
 		[Fact]

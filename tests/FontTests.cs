@@ -86,7 +86,7 @@ namespace Tests
 		[Fact]
 		public void FontFeatureUtils_Convert_QuotesFeatures()
 		{
-			Assert.Equal("\"liga\" 0,\"smcp\"", FontFeatureUtils.Convert("liga=0,smcp"));
+			Assert.Equal("\"liga\" 0,\"smcp\" 1", FontFeatureUtils.Convert("liga=0,smcp"));
 			Assert.Equal("\"liga\" 0,\"smcp\" 1", FontFeatureUtils.Convert("liga=0, smcp=1"));
 		}
 	}

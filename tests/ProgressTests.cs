@@ -154,6 +154,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LauncherDisposedWhileRunning_LetsTheWorkerEnd()
+		{
+			using (var gate = new ManualResetEvent(false))
+			{
+				var launcher = new ProgressLauncher(() => gate.WaitOne(), CancelModes.Cancelable);
+				launcher.Start();
+				var worker = launcher.Manager.Thread;
+				Assert.False(launcher.Wait(0));
+				launcher.Dispose();
+				gate.Set();
+				Assert.True(worker.Join(5000));
+				// The worker signalled its end; the test host hides a worker's crash, so this shows it.
+				Assert.True(launcher.Completed);
+			}
+		}
+
+		[Fact]
 		public void AbortableLauncher_WaitThrowsWhenCancelled()
 		{
 			using (var launcher = new ProgressLauncher(() => Thread.Sleep(30000), CancelModes.Abortable))

@@ -56,6 +56,10 @@ namespace Tests
 			Assert.True(collator.Compare("œ", "oe") < 0);
 
 			Assert.Throws<ArgumentException>(() => collator.AddEntry("e", 70));
+
+			// More than three levels work with the default weights.
+			collator = new StringCollator(4);
+			Assert.True(collator.Compare("a b", "a c") < 0);
 		}
 
 		[Fact]
@@ -69,6 +73,7 @@ namespace Tests
 			Assert.Equal("CH", collator.GetIndexer("-chat"));
 			Assert.Equal("z", collator.GetIndexer("zoo"));
 			Assert.Equal("", collator.GetIndexer(""));
+			Assert.Equal("", collator.GetIndexer("--"));
 		}
 	}
 }

@@ -28,6 +28,7 @@ namespace Tests
 			Assert.Equal("<b></b>", "<a><b></b></a>".Substring("<b>", "</b>"));
 			Assert.Equal("<b></b>", "<b></b><b>x</b>".Substring("<b>", "</b>"));
 			Assert.Equal("<x />", "<r><x /></r>".GetElementText("x"));
+			Assert.Equal("foo>bar</foo>", "<r><foo>bar</foo></r>".GetAttributeValue("foo"));
 		}
 
 		[Theory]
@@ -130,6 +131,8 @@ namespace Tests
 			Assert.Equal("", "abab".TrimStringStart("ab"));
 			Assert.Equal("<x", "<x><".TrimStringEnd(">", "<"));
 			Assert.Equal("abc", "abc".TrimStringEnd("", null, "b"));
+
+			Assert.Equal("costs $0 now", "costs (X) now".ReplaceInsensitive("(x)", "$0"));
 		}
 
 		[Fact]

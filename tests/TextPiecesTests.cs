@@ -35,6 +35,16 @@ namespace Tests
 			engine.FinishTraining();
 			Assert.Equal("labor", engine.ApplyRules("labour"));
 			Assert.Equal("honor", engine.ApplyRules("honour"));
+			// The estimate solves the trained cases by the rules alone.
+			Assert.Equal(1, engine.EstimateSuccessRate(), 6);
+			engine.FilterRules(rule => false);
+			Assert.Equal(0, engine.EstimateSuccessRate());
+
+			// A rule seen in one example is kept.
+			engine = new StringChangeRuleEngine();
+			engine.Train("colour", "color");
+			engine.FinishTraining();
+			Assert.Equal("honor", engine.ApplyRules("honour"));
 		}
 
 		[Fact]
@@ -48,13 +58,13 @@ namespace Tests
 				searcher.Add(3, "cat");
 				return searcher;
 			}
-			var startsWith = Make(SearchType.StartsWith);
-			Assert.Equal(new[] { 1, 2, 3 }, startsWith.Search("ca").OrderBy(i => i));
-			Assert.Equal(new[] { 1, 3 }, startsWith.Search("cat").OrderBy(i => i));
-			Assert.Empty(startsWith.Search(""));
 			var contains = Make(SearchType.Contains);
-			Assert.Empty(contains.Search("ca"));
+			Assert.Equal(new[] { 1, 2, 3 }, contains.Search("ca").OrderBy(i => i));
 			Assert.Equal(new[] { 1, 3 }, contains.Search("cat").OrderBy(i => i));
+			Assert.Empty(contains.Search(""));
+			var exact = Make(SearchType.Exact);
+			Assert.Empty(exact.Search("ca"));
+			Assert.Equal(new[] { 1, 3 }, exact.Search("cat").OrderBy(i => i));
 		}
 
 		[Fact]

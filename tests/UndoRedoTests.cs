@@ -80,7 +80,7 @@ namespace Tests
 			var multi = new MultiItemChange(new UndoRedoChange[] { new LoggedChange(log, "a"), new LoggedChange(log, "b") }, "both");
 			multi.Undo();
 			multi.Redo();
-			Assert.Equal(new[] { "undo a", "undo b", "redo a", "redo b" }, log);
+			Assert.Equal(new[] { "undo b", "undo a", "redo a", "redo b" }, log);
 			Assert.Equal("both", multi.Description);
 		}
 

@@ -38,6 +38,7 @@ namespace Tests
 			var renamed = element.RenameElement("new");
 			Assert.Equal("<new a=\"1\">text</new>", renamed.ToString());
 			Assert.Equal("old", element.Name.LocalName);
+			Assert.Equal("<new>a<b>c</b></new>", XElement.Parse("<old>a<b>c</b></old>").RenameElement("new").ToString(SaveOptions.DisableFormatting));
 
 			var attribute = element.Attribute("a").RenameAttribute("b");
 			Assert.Equal("b", attribute.Name.LocalName);

@@ -5,9 +5,9 @@ namespace PtxUtils
 	/// </summary>
 	public enum SearchType
 	{
-		/// <summary>The whole text matches the search text</summary>
+		/// <summary>The text begins with the search text, found as a range of the sorted index</summary>
 		Contains,
-		/// <summary>The text begins with the search text</summary>
-		StartsWith
+		/// <summary>The whole text matches the search text</summary>
+		Exact
 	}
 }

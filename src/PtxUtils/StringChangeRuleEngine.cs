@@ -185,9 +185,10 @@ namespace PtxUtils
 					{
 						// Create a new rule
 						ruleStat = new RuleStat { Rule = rule };
+						// The current input is counted by the loop below.
 						foreach (var inputCase in cases.Keys)
 						{
-							if (StringUtils.FastIndexOf(inputCase, rule.Find) >= 0) ruleStat.ApplicableCount++;
+							if (inputCase != input && StringUtils.FastIndexOf(inputCase, rule.Find) >= 0) ruleStat.ApplicableCount++;
 						}
 						ruleMap[rule] = ruleStat;
 					}
@@ -233,7 +234,11 @@ namespace PtxUtils
 			for (var i = 0; i < limit; i++)
 			{
 				var testCase = caseList[random.Next(caseList.Count)];
-				if (cases[testCase].Trim() == ApplyRules(testCase.Trim())) success += 1.0 / limit;
+				// The case is set aside while it is solved, so that the rules answer it.
+				var expected = cases[testCase];
+				cases.Remove(testCase);
+				if (expected.Trim() == ApplyRules(testCase.Trim())) success += 1.0 / limit;
+				cases[testCase] = expected;
 			}
 
 			if (success > 1) return 1;

@@ -82,8 +82,8 @@ namespace PtxUtils
 			entryMap = new Dictionary<string, Entry>();
 			longestEntry = 0;
 			ignoreChars = "";
-			whitespaceEntry = new Entry(null, new ushort[] { 1, 1, 1 });
-			defaultEntry = new Entry(null, new ushort[] { 1, 1, 1 });
+			whitespaceEntry = new Entry(null, Enumerable.Repeat((ushort)1, levels).ToArray());
+			defaultEntry = new Entry(null, Enumerable.Repeat((ushort)1, levels).ToArray());
 		}
 
 		public ushort[] WhitespaceWeights { set { whitespaceEntry = new Entry(null, value); } }
@@ -117,9 +117,8 @@ namespace PtxUtils
 		/// <returns>The indexer for the string</returns>
 		public string GetIndexer(string str)
 		{
-			if (str.Length == 0) return "";
-
 			str = PrepareString(str);
+			if (str.Length == 0) return "";
 
 			var length = 0;
 			var firstEntry = FindBestEntry(str, ref length);

@@ -48,7 +48,7 @@ namespace PtxUtils
 			minimum = text;
 
 			// Set maximum based upon the current search type
-			if (type == SearchType.Contains) maximum = text;
+			if (type != SearchType.Contains) maximum = text;
 			else maximum = text + "\uFFFF0";
 
 			var results = new HashSet<T>();

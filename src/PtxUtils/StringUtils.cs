@@ -142,7 +142,7 @@ namespace PtxUtils
 		{
 			if (string.IsNullOrEmpty(oldValue))
 				throw new ArgumentException("oldValue");
-			str = Regex.Replace(str, oldValue, newValue, RegexOptions.IgnoreCase);
+			str = Regex.Replace(str, Regex.Escape(oldValue), newValue.Replace("$", "$$"), RegexOptions.IgnoreCase);
 			return str;
 		}
 
@@ -216,26 +216,26 @@ namespace PtxUtils
 			var startTag = string.Format("<{0}>", attributeName);
 			var endTag = string.Format("</{0}>", attributeName);
 			// Get the start index of the open tag
-			int nIdxStart = xmlResult.IndexOf(attributeName, StringComparison.OrdinalIgnoreCase);
+			int nIdxStart = str.IndexOf(attributeName, StringComparison.OrdinalIgnoreCase);
 			// If we can find the opening tag, there is a result
 			if (nIdxStart > -1)
 			{
 				// Get the end index
-				int nIdxEnd = xmlResult.IndexOf(endTag, nIdxStart + startTag.Length + 1,
+				int nIdxEnd = str.IndexOf(endTag, nIdxStart + startTag.Length + 1,
 					StringComparison.OrdinalIgnoreCase);
 				// If there's text left and if the element is not self-closing, remove the
 				// closing tag
 				if (nIdxEnd > -1)
 				{
-					xmlResult = xmlResult.Substring(nIdxStart, nIdxEnd + endTag.Length - nIdxStart);
+					xmlResult = str.Substring(nIdxStart, nIdxEnd + endTag.Length - nIdxStart);
 				}
 				else
 				{
 					// If there's text left and if the element is a self-closing element,
 					// remove the closing slash
-					nIdxEnd = xmlResult.IndexOf("/>", nIdxStart + startTag.Length + 1,
+					nIdxEnd = str.IndexOf("/>", nIdxStart + startTag.Length + 1,
 						StringComparison.OrdinalIgnoreCase);
-					xmlResult = nIdxEnd > -1 ? xmlResult.Substring(nIdxStart, nIdxEnd + 2 - nIdxStart) : "";
+					xmlResult = nIdxEnd > -1 ? str.Substring(nIdxStart, nIdxEnd + 2 - nIdxStart) : "";
 				}
 			}
 			return xmlResult;
@@ -1387,8 +1387,9 @@ namespace PtxUtils
 
 			MemoryStream ms = new MemoryStream(Convert.FromBase64String(s));
 
-			StreamReader reader = new StreamReader(new CryptoStream(ms, decryptor, CryptoStreamMode.Read));
-			return reader.ReadToEnd();
+			using (des)
+			using (StreamReader reader = new StreamReader(new CryptoStream(ms, decryptor, CryptoStreamMode.Read)))
+				return reader.ReadToEnd();
 		}
 
 		public static int SubsequenceLength(string x, string y)
@@ -1829,9 +1830,9 @@ namespace PtxUtils
 			new GrkHebSortElement { CP = 0x1f94, UC = false, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
 			new GrkHebSortElement { CP = 0x1f95, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
 			new GrkHebSortElement { CP = 0x1fc4, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
-			new GrkHebSortElement { CP = 0x1f96, UC = false, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
-			new GrkHebSortElement { CP = 0x1f97, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
-			new GrkHebSortElement { CP = 0x1fc7, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 3 } },
+			new GrkHebSortElement { CP = 0x1f96, UC = false, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 4 } },
+			new GrkHebSortElement { CP = 0x1f97, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 4 } },
+			new GrkHebSortElement { CP = 0x1fc7, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 4 } },
 			new GrkHebSortElement { CP = 0x1f98, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 1 } },
 			new GrkHebSortElement { CP = 0x1f99, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 1 } },
 			new GrkHebSortElement { CP = 0x1fcc, UC = true, Key = new[] { cGRK + 7, c2ND + 9, c2ND + 1 } },
@@ -2004,9 +2005,11 @@ namespace PtxUtils
 
 		private static void InitializeGrkHebSortDictionary()
 		{
-			grkHebSortDictionary = new Dictionary<int, GrkHebSortElement>();
+			// Filled before it is shared, so another thread never sees a part-filled dictionary.
+			var dictionary = new Dictionary<int, GrkHebSortElement>();
 			foreach (var element in GrkHebSortElements)
-				grkHebSortDictionary[element.CP] = element;
+				dictionary[element.CP] = element;
+			grkHebSortDictionary = dictionary;
 		}
 
 		/// <summary>

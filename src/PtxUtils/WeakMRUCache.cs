@@ -19,7 +19,8 @@ namespace PtxUtils
 		/// values live only while someone else references them.
 		/// </summary>
 		private readonly int size;
-		private TKey currentlyActiveKey;
+		// Boxed, so that null marks that no value is being made, whatever the key type.
+		private object currentlyActiveKey;
 
 		private readonly List<KeyValuePair<TKey, TValue>> strong = new List<KeyValuePair<TKey, TValue>>();
 
@@ -101,7 +102,7 @@ namespace PtxUtils
 					}
 					finally
 					{
-						currentlyActiveKey = default(TKey);
+						currentlyActiveKey = null;
 					}
 				}
 

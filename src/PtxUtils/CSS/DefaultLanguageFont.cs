@@ -123,7 +123,7 @@ namespace PtxUtils.CSS
         private static Dictionary<string, FontSettings> GetFontsByCode()
         {
             var cf = new Dictionary<string, FontSettings>(2000);
-            var reader =
+            using var reader =
                 new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof (DefaultLanguageFont), "ldml_handMod.css"));
             string line;
             while ((line = reader.ReadLine()) != null)
@@ -228,7 +228,7 @@ namespace PtxUtils.CSS
             foreach (string oldFeature in features)
             {
                 string[] pieces = oldFeature.Trim().Split('=');
-                bldr.Append(pieces.Length == 1 ? $"\"{pieces[0]}\"" : $"\"{pieces[0]}\" {pieces[1]}");
+                bldr.Append(pieces.Length == 1 ? $"\"{pieces[0]}\" 1" : $"\"{pieces[0]}\" {pieces[1]}");
                 bldr.Append(",");
             }
             // remove the last comma

@@ -19,7 +19,12 @@ namespace PtxUtils.Files
             {
                 var len = Convert.ToInt32(stream.Length);
                 file = new byte[len];
-                stream.Read(file, 0, len);
+                // Read may return fewer bytes than asked; a file cut short meanwhile gives a shorter array.
+                int read = 0, count;
+                while (read < len && (count = stream.Read(file, read, len - read)) > 0)
+                    read += count;
+                if (read < len)
+                    Array.Resize(ref file, read);
             }
             return file;
         }

@@ -45,8 +45,11 @@ namespace PtxUtils.Fonts
                 fontName = fontName.Trim().ToLowerInvariant();
 
                 List<string> files;
-                if (fontNameToFiles.TryGetValue(fontName, out files))
-                    return files;
+                lock (syncObj)
+                {
+                    if (fontNameToFiles.TryGetValue(fontName, out files))
+                        return files;
+                }
 
                 files = new List<string>();
                 foreach (var fi in FontsFromRegistry)
@@ -61,7 +64,8 @@ namespace PtxUtils.Fonts
                     }
                 }
 
-                fontNameToFiles[fontName] = files;
+                lock (syncObj)
+                    fontNameToFiles[fontName] = files;
 
                 return files;
             }

@@ -206,7 +206,9 @@ namespace PtxUtils.Progress
 		public void Dispose()
 		{
 			actionStartedEvent.Close();
-			actionCompletedEvent.Close();
+			// A worker that is still running sets this event when it ends, so it stays open for it.
+			if (Completed)
+				actionCompletedEvent.Close();
 		}
 	}
 }

@@ -16,9 +16,9 @@ namespace PtxUtils.UndoRedo
 
 		public void Undo()
 		{
-			// Both Undo and Redo walk the changes in array order.
-			foreach (var c in itemChanges)
-				c.Undo();
+			// Undo walks the changes in reverse order, so a change is undone before those it rests on.
+			for (int i = itemChanges.Length - 1; i >= 0; i--)
+				itemChanges[i].Undo();
 		}
 
 		public void Redo()

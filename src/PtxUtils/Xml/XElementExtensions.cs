@@ -18,9 +18,9 @@ namespace PtxUtils.Xml
 
 		public static XElement RenameElement(this XElement e, string newName)
 		{
-			// Returns a new element and leaves the original in place. Setting Value replaces all
-			// child nodes with a single text node.
-			return new XElement(newName, e.Attributes(), e.Elements()) { Value = e.Value };
+			// Returns a new element with copies of the attributes and child nodes, and leaves the
+			// original in place.
+			return new XElement(newName, e.Attributes(), e.Nodes());
 		}
 
 		public static XAttribute RenameAttribute(this XAttribute e, string newName)
