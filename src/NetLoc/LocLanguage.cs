@@ -56,7 +56,7 @@ namespace NetLoc
 			BackupFileUtils.WriteFileCreatingBackup(path, filePath =>
 			{
 				// Written as UTF-8 to match the encoding that Load reads with.
-				TextWriter w = new StreamWriter(filePath, false, System.Text.Encoding.UTF8);
+				using TextWriter w = new StreamWriter(filePath, false, System.Text.Encoding.UTF8);
 				ser.Serialize(w, this);
 				w.Close();
 			});
