@@ -1522,7 +1522,7 @@ namespace PtxUtils
 					else if (sLastThreeChars[1] == '%') // piece ends in the middle of an escape sequence
 						nPieceLength = nPieceLength - 2;
 					else if (sNextThreeChars[0] == '%' && sNextThreeChars[1] > '7' && sNextThreeChars[1] < 'C') // next piece starts with a UTF-8 continuation byte
-						nPieceLength = nPieceLength - 3;
+						nPieceLength = nPieceLength - c_nMagicFactor;
 					else
 						break;
 				}
@@ -2079,7 +2079,7 @@ namespace PtxUtils
 			return i < key.Length && key[i] == '\x05C1';
 		}
 
-		private static readonly Dictionary<int, string> hewbew2BetaSingleCharLookup = new Dictionary<int, string>
+		private static readonly Dictionary<int, string> hebrew2BetaSingleCharLookup = new Dictionary<int, string>
 		{
 			{0x5bd, "-"}, //meteg
 			{0x5d0, ")"}, //aleph
@@ -2180,7 +2180,7 @@ namespace PtxUtils
 				}
 				else
 				{
-					if (!hewbew2BetaSingleCharLookup.TryGetValue(char.ConvertToUtf32(wsStr, 0), out wsStr))
+					if (!hebrew2BetaSingleCharLookup.TryGetValue(char.ConvertToUtf32(wsStr, 0), out wsStr))
 						wsStr = " ";
 				}
 				retVal += wsStr;
