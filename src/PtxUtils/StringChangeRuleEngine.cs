@@ -95,7 +95,7 @@ namespace PtxUtils
 			// Generate rules from the changes. A rule has a context, an input and an output. The context is used to decide what
 			// rule to use (a longer context is preferrable), the input states what the input is, the output states what the rule
 			// replaces the input with.
-			var output2 = new HashSet<Rule>();
+			var rules = new HashSet<Rule>();
 			foreach (var change in changes)
 			{
 				// Change between the input and output
@@ -107,12 +107,12 @@ namespace PtxUtils
 						{
 							if (change.Index - contextStart < maxContext - 1) continue; // Don't shorten the context past the context length
 							if (change.Index + change.Find.Length + contextEnd > (input.Length - maxContext + 1)) continue;
-							var context = input.Substring(change.Index - contextStart, contextStart);
-							var context2 = input.Substring(change.Index + change.Find.Length, contextEnd);
-							var find = context + change.Find + context2;
-							var replace = context + change.Replace + context2;
+							var contextBefore = input.Substring(change.Index - contextStart, contextStart);
+							var contextAfter = input.Substring(change.Index + change.Find.Length, contextEnd);
+							var find = contextBefore + change.Find + contextAfter;
+							var replace = contextBefore + change.Replace + contextAfter;
 							if (find.Trim().Length == 0) continue; // Nothing in context or change
-							output2.Add(new Rule(find, replace));
+							rules.Add(new Rule(find, replace));
 						}
 					}
 				}
@@ -124,12 +124,12 @@ namespace PtxUtils
 						{
 							var noChange = input.Substring(j + change.Index, length);
 							if (noChange.Trim().Length == 0) continue; // Nothing in no-change
-							output2.Add(new Rule(noChange, noChange));
+							rules.Add(new Rule(noChange, noChange));
 						}
 					}
 				}
 			}
-			return output2;
+			return rules;
 		}
 
 		/// <summary>
