@@ -42,17 +42,14 @@ namespace PtxUtils
 		{
 			if (string.IsNullOrEmpty(text)) return Enumerable.Empty<T>();
 
-			string minimum;
 			string maximum;
-
-			minimum = text;
 
 			// Set maximum based upon the current search type
 			if (type != SearchType.Contains) maximum = text;
 			else maximum = text + "\uFFFF0";
 
 			var results = new HashSet<T>();
-			foreach (var result in index.GetRange(minimum, maximum))
+			foreach (var result in index.GetRange(text, maximum))
 			{
 				var hash = result.Value as HashSet<T>;
 				if (hash != null)

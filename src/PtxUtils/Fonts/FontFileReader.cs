@@ -55,7 +55,7 @@ namespace PtxUtils.Fonts
 
         public uint ReadTTFUShort()
         {
-            return ((uint)(ReadTTFUByte() << 8) + ReadTTFUByte());
+            return (ReadTTFUByte() << 8) + ReadTTFUByte();
         }
 
         public uint CurrentPos

@@ -195,8 +195,7 @@ namespace PtxUtils.Progress
 		{
 			do
 			{
-				var threadAbort = ex as ThreadAbortException;
-				if (threadAbort != null)
+				if (ex is ThreadAbortException)
 					return true;
 				ex = ex.InnerException;
 			} while (ex != null);
