@@ -77,16 +77,16 @@ namespace PtxUtils.Files
         public static string[] GetFiles(string path, string searchPattern)
         {
             // Check searchPattern for wildcards
-            var starIndex = searchPattern.LastIndexOf('.');
-            if (!searchPattern.Contains('*') || starIndex == -1 ||
-                searchPattern.Substring(starIndex).Contains('*'))
+            var dotIndex = searchPattern.LastIndexOf('.');
+            if (!searchPattern.Contains('*') || dotIndex == -1 ||
+                searchPattern.Substring(dotIndex).Contains('*'))
             {
                 // No wildcards, or no * after a '.', so pattern matching has no
                 // exceptions, so we can call the vanilla GetFiles.
                 return Directory.GetFiles(path, searchPattern);
             }
 
-            var ext = searchPattern.Substring(starIndex);
+            var ext = searchPattern.Substring(dotIndex);
 
             // Do the get directory info and linq our way through it
             return Directory.EnumerateFiles(path, searchPattern)
