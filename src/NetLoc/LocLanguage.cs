@@ -58,7 +58,6 @@ namespace NetLoc
 				// Written as UTF-8 to match the encoding that Load reads with.
 				using TextWriter w = new StreamWriter(filePath, false, System.Text.Encoding.UTF8);
 				ser.Serialize(w, this);
-				w.Close();
 			});
 		}
 
